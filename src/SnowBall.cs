@@ -223,6 +223,7 @@ public class SnowBall : MonoBehaviour {
     ParticleForPool ins = PoolManager.Instance.crashEffectPool.Rent();
     ins.transform.position = transform.GetChild(0).position - mainCamera.forward * transform.localScale.x;
     ins.transform.localScale = transform.localScale * 0.3f;
+    ins.Play(0.7f, PoolManager.Instance.crashEffectPool);
 
   }
 }

@@ -1,0 +1,16 @@
+using UnityEngine;
+
+namespace HyperCasual {
+  public class SingletonMonoBehaviour<T> : MonoBehaviour where T : MonoBehaviour {
+    static T instance;
+
+    public static T Instance {
+      get {
+        if(instance == null) {
+          instance = FindObjectOfType<T>();
+        }
+        return instance;
+      }
+    }
+  }
+}

@@ -1,0 +1,6 @@
+using HyperCasual;
+
+public class SettingManager : SingletonMonoBehaviour<SettingManager> {
+  public bool EnableSnowballBounce = true;
+  public bool EnablePrevLifeSaverReward = true;
+}
