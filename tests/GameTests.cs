@@ -29,8 +29,14 @@ public class GameTests {
     Array.ForEach(Rivals, r => r.ChangeAI(AIInputWrapper.AiType.Stay));
   }
 
-  static void Collide(SnowBall ball, SnowBall other) {
-    ball.gameObject.SendMessage("OnCollisionEnter", new Collision { gameObject = other.gameObject, contacts = new[] { new ContactPoint { normal = Vector3.forward } } });
+  static bool[] Clash(float size, float otherSize) {
+    SnowBall ball = PoolManager.Instance.snowballPool.Rent(), other = PoolManager.Instance.snowballPool.Rent();
+    ball.Size = size;
+    other.Size = otherSize;
+    foreach((SnowBall from, SnowBall to) in new[] { (ball, other), (other, ball) }) {
+      from.gameObject.SendMessage("OnCollisionEnter", new Collision { gameObject = to.gameObject, contacts = new[] { new ContactPoint { normal = Vector3.forward } } });
+    }
+    return new[] { ball.gameObject.activeSelf, other.gameObject.activeSelf };
   }
 
   [Fact]
@@ -220,28 +226,12 @@ public class GameTests {
   [Fact]
   public void BallsOnBallsFollowTheBounceSetting() {
     LoadTitle();
-    ComponentPool<SnowBall> pool = PoolManager.Instance.snowballPool;
-    SnowBall small = pool.Rent(), big = pool.Rent();
-    small.Size = 1;
-    big.Size = 1.6f;
-    Collide(big, small);
-    Collide(small, big);
-    Assert.True(big.gameObject.activeSelf && !small.gameObject.activeSelf);
-    small = pool.Rent();
-    small.Size = 1.4f;
-    Collide(small, big);
-    Assert.True(small.gameObject.activeSelf && small.GetComponent<Rigidbody>().velocity.y > 0);
-
+    Assert.Equal(new[] { true, false }, Clash(1.6f, 1));
+    Assert.Equal(new[] { true, true }, Clash(1.4f, 1));
+    Assert.Equal(2, Host.All<Rigidbody>().Count(body => body.velocity.y > 0));
     SettingManager.Instance.EnableSnowballBounce = false;
-    small.Size = 1.3f;
-    Collide(big, small);
-    Collide(small, big);
-    Assert.True(big.gameObject.activeSelf && !small.gameObject.activeSelf);
-    small = pool.Rent();
-    small.Size = 1.5f;
-    Collide(big, small);
-    Collide(small, big);
-    Assert.False(big.gameObject.activeSelf || small.gameObject.activeSelf);
+    Assert.Equal(new[] { true, false }, Clash(1.3f, 1));
+    Assert.Equal(new[] { false, false }, Clash(1.1f, 1));
     Scene.Wait(1);
     Assert.Empty(Host.All<ParticleForPool>());
   }
