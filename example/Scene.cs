@@ -107,9 +107,10 @@ public static class Scene {
     lastPositions = Host.objects.ToDictionary(g => g, g => g.transform.position);
     Host.Frame();
     List<SnowBall> balls = Host.All<SnowBall>().ToList();
+    List<BallHolderController> holders = Host.All<BallHolderController>().ToList();
     var now = new HashSet<(GameObject, GameObject)>();
     foreach(SnowBall ball in balls) {
-      foreach(BallHolderController holder in Host.All<BallHolderController>()) {
+      foreach(BallHolderController holder in holders) {
         if(holder != ball.owner) Touch(ball.gameObject, ball.Size / 2, holder.gameObject, 0.5f, now);
       }
       foreach(SnowBall other in balls) {
@@ -117,7 +118,7 @@ public static class Scene {
       }
     }
     touching = now;
-    foreach(GameObject body in balls.Select(b => b.gameObject).Concat(Host.All<BallHolderController>().Select(h => h.gameObject))) {
+    foreach(GameObject body in balls.Select(b => b.gameObject).Concat(holders.Select(h => h.gameObject))) {
       if(!OnField(body) && outside.Add(body) && body.activeSelf) body.SendMessage("OnTriggerEnter", deadArea);
       if(OnField(body)) outside.Remove(body);
     }
