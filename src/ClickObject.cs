@@ -221,6 +221,7 @@ public class ClickObject : ADListener {
             MarReceive.GetInstance().ShowReward();
         }
         else {
+            AddLife = false;
             AddText.SetActive(true);
             AddText.GetComponent<Text>().text = "当前暂无视频，请稍后...";
         }
@@ -234,6 +235,7 @@ public class ClickObject : ADListener {
         }
         else
         {
+            Roulette = false;
             ResText.SetActive(true);
             ResText.GetComponent<Text>().text = "当前暂无视频，请稍后...";
         }

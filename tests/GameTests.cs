@@ -88,21 +88,20 @@ public class GameTests {
   public void RewardSucceedsOnlyWithCodeOne() {
     LoadTitle();
     var ads = Find("ClickObject").GetComponent<ClickObject>();
+    MarReceive.GetInstance().videoReady = false;
+    ads.AddLiftCount();
+    Assert.Equal("当前暂无视频，请稍后...", TextOf("AddText"));
+    MarReceive.GetInstance().videoReady = true;
     ads.RouletteStart();
     Assert.False(Find("Resoult").activeSelf);
     Assert.True(Find("RouletteSet").activeSelf);
-    MarReceive.GetInstance().videoReady = false;
-    try {
-      ads.AddLiftCount();
-      Assert.Equal("当前暂无视频，请稍后...", TextOf("AddText"));
-      ads.RewardVideo("0");
-      Assert.Equal("观看视频失败！", TextOf("AddText"));
-      Assert.Equal(0, PlayerPrefs.GetInt("Life"));
-      Scene.Wait(2.1f);
-      Assert.False(Find("AddText").activeSelf);
-    } finally {
-      MarReceive.GetInstance().videoReady = true;
-    }
+    MarReceive.GetInstance().initADListener(new ADListener());
+    ads.AddLiftCount();
+    ads.RewardVideo("0");
+    Assert.Equal("观看视频失败！", TextOf("AddText"));
+    Assert.Equal(0, PlayerPrefs.GetInt("Life"));
+    Scene.Wait(2.1f);
+    Assert.False(Find("AddText").activeSelf);
   }
 
   [Fact]
