@@ -89,9 +89,12 @@ public class GameTests {
     LoadTitle();
     var ads = Find("ClickObject").GetComponent<ClickObject>();
     MarReceive.GetInstance().videoReady = false;
-    ads.AddLiftCount();
-    Assert.Equal("当前暂无视频，请稍后...", TextOf("AddText"));
-    MarReceive.GetInstance().videoReady = true;
+    try {
+      ads.AddLiftCount();
+      Assert.Equal("当前暂无视频，请稍后...", TextOf("AddText"));
+    } finally {
+      MarReceive.GetInstance().videoReady = true;
+    }
     ads.RouletteStart();
     Assert.False(Find("Resoult").activeSelf);
     Assert.True(Find("RouletteSet").activeSelf);
