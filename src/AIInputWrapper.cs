@@ -36,7 +36,7 @@ public class AIInputWrapper : ISnowBallInput {
   public void ChangeAI(AiType type = AiType.Random) {
     if(type == AiType.Random) {
       // The upper bound is exclusive, so Random picks RandomWalk or AttackPlayer, never Stay.
-      type = (AiType)Random.Range(2, (int)AiType.AttackPlayer + 1);
+      type = (AiType)Random.Range((int)AiType.RandomWalk, (int)AiType.AttackPlayer + 1);
     }
     switch(type) {
     case AiType.RandomWalk:
