@@ -190,9 +190,8 @@ public class SnowBall : MonoBehaviour {
     // The ball returns to the pool before the owner is told, and owner is then cleared so a later
     // crash does not notify it again.
     PoolManager.Instance.snowballPool.Return(this);
-    BallHolderController player = owner;
-    if(player != null) {
-      player.OnDestroyOwnsBall(this);
+    if(owner != null) {
+      owner.OnDestroyOwnsBall(this);
     }
     owner = null;
 
@@ -214,9 +213,8 @@ public class SnowBall : MonoBehaviour {
     }
     rigid.useGravity = true;
     AccelDirection = Vector3.Reflect(AccelDirection, collision.contacts[0].normal);
-    BallHolderController player = owner;
-    if(player != null) {
-      player.OnDestroyOwnsBall(this);
+    if(owner != null) {
+      owner.OnDestroyOwnsBall(this);
     }
     HolderAnchor = null;
 
