@@ -1,4 +1,3 @@
-using System;
 using HyperCasual;
 using HyperCasual.Vibration;
 using UnityEngine;

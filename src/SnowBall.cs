@@ -1,8 +1,5 @@
-using HyperCasual;
-using HyperCasual.Vibration;
 using UnityEngine;
 using UniRx;
-using UnityEngine.Diagnostics;
 
 /// <summary>
 /// Snowball that rides its holder's anchor, grows with the distance it rolls and is returned to the

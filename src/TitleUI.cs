@@ -1,9 +1,7 @@
-using System;
 using DG.Tweening;
 using HyperCasual;
 using HyperCasual.Storages;
 using UnityEngine;
-using UnityEngine.SocialPlatforms.GameCenter;
 using UnityEngine.UI;
 using UniRx;
 

@@ -396,11 +396,3 @@ namespace UnityEngine {
   public enum Space { World }
   public enum ForceMode { Force, Acceleration }
 }
-
-namespace UnityEngine.Diagnostics {
-  public static class Utils {}
-}
-
-namespace UnityEngine.SocialPlatforms.GameCenter {
-  public class GameCenterPlatform {}
-}
